@@ -1,0 +1,30 @@
+using Android.Content;
+using Android.Graphics;
+using Xamarin.Forms.Platform.Android;
+using XLabel = Xamarin.Forms.Label;
+
+namespace NorreNex.Droid.CustomRenderers
+{
+    public class SUnderlineLabelRenderer : LabelRenderer
+    {
+        public SUnderlineLabelRenderer(Context context) : base(context)
+        {
+        }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<XLabel> e)
+        {
+            base.OnElementChanged(e);
+
+            if (Control != null)
+            {
+                // Assignment replaces every other paint flag, leaving underline as the only one
+                // set.
+                Control.PaintFlags = PaintFlags.UnderlineText;
+
+                // Reapplies the Forms TextColor to the native view once, when the element is
+                // attached.
+                Control.SetTextColor(Element.TextColor.ToAndroid());
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NorreNex.Interfaces
+{
+    /// <summary>
+    /// Returns the current device's identifier as a string.
+    /// </summary>
+    interface IDeviceInfo
+    {
+        string GetIdentifier();
+    }
+}
