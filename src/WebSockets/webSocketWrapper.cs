@@ -16,7 +16,7 @@ namespace NorreNex.WebSockets
         private IWebSocketConnection connection;
 
         private bool Failed, Echo;
-        private const string WEBSOCKET_HOST = "ws://chat.example:657";
+        private static readonly string WEBSOCKET_HOST = Environment.GetEnvironmentVariable("NORRENEX_WEBSOCKET_HOST") ?? "ws://chat.example:657";
         private string authid;
         private string appid;
 
