@@ -4,6 +4,7 @@ using Android.Content.PM;
 using NorreNex.Droid.Interfaces;
 using NorreNex.Interfaces;
 using Xamarin.Forms;
+using Application = Android.App.Application;
 
 [assembly: Dependency(typeof(SAppVersionImplementation))]
 namespace NorreNex.Droid.Interfaces

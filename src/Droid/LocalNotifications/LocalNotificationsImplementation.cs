@@ -13,6 +13,7 @@ using NorreNex.Droid.LocalNotifications;
 using NorreNex.LocalNotifications;
 using NorreNex.WebSockets;
 using Xamarin.Forms;
+using Application = Android.App.Application;
 using Color = Android.Graphics.Color;
 
 [assembly: Dependency(typeof(LocalNotificationsImplementation))]
