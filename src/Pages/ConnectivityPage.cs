@@ -1,4 +1,3 @@
-using NorreNex.Elements;
 using NorreNex.Pages.ViewModels;
 using Xamarin.Forms;
 

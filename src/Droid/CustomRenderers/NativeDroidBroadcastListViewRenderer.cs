@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms.Platform.Android;
 using ListView = Xamarin.Forms.ListView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(NorreNex.CustomRenderers.NativeBroadcastListView), typeof(NorreNex.Droid.CustomRenderers.NativeDroidBroadcastListViewRenderer))]
 namespace NorreNex.Droid.CustomRenderers
 {
     /// <summary>

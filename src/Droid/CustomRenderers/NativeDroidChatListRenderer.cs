@@ -7,6 +7,7 @@ using System.ComponentModel;
 using Xamarin.Forms.Platform.Android;
 using Android.Graphics;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(NorreNex.CustomRenderers.NativeChatListView), typeof(NorreNex.Droid.CustomRenderers.NativeDroidChatListRenderer))]
 namespace NorreNex.Droid.CustomRenderers
 {
     /// <summary>

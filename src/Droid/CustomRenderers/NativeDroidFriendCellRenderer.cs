@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(NorreNex.CustomRenderers.NativeFriendCell), typeof(NorreNex.Droid.CustomRenderers.NativeDroidFriendCellRenderer))]
 namespace NorreNex.Droid.CustomRenderers
 {
     /// <summary>

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms.Platform.Android;
 using ListView = Xamarin.Forms.ListView;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(NorreNex.CustomRenderers.NativeFriendListView), typeof(NorreNex.Droid.CustomRenderers.NativeDroidFriendListViewRenderer))]
 namespace NorreNex.Droid.CustomRenderers
 {
     public class NativeDroidFriendListViewRenderer : ListViewRenderer

@@ -3,6 +3,7 @@ using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 using XLabel = Xamarin.Forms.Label;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(NorreNex.Views.SUnderlineLabel), typeof(NorreNex.Droid.CustomRenderers.SUnderlineLabelRenderer))]
 namespace NorreNex.Droid.CustomRenderers
 {
     public class SUnderlineLabelRenderer : LabelRenderer

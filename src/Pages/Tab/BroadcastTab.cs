@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using NorreNex.WebSockets;
 using NorreNex.Pages.ViewModels;
-using NorreNex.Pages.Templates;
 using NorreNex.CustomRenderers;
 
 namespace NorreNex.Pages.Tab

@@ -2,9 +2,6 @@ using Xamarin.Forms;
 using System.Net.Http;
 using NorreNex.Pages.Models;
 using Newtonsoft.Json;
-using NorreNex.Subatoms;
-using NorreNex.Pages.Atoms;
-using NorreNex.ServerWEBAPI;
 using NorreNex.Interfaces;
 
 namespace NorreNex.Pages.ViewModels

@@ -6,10 +6,7 @@ using NorreNex.Pages.Models;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
-using NorreNex.Subatoms;
-using NorreNex.Pages.Atoms;
 using System.Linq;
-using NorreNex.ServerWEBAPI;
 using NorreNex.WebSockets;
 
 namespace NorreNex.Pages.ViewModels

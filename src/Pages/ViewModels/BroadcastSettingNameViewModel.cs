@@ -4,9 +4,6 @@ using System.Net.Http;
 using NorreNex.Pages.Models;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using NorreNex.Subatoms;
-using NorreNex.Pages.Atoms;
-using NorreNex.ServerWEBAPI;
 
 namespace NorreNex.Pages.ViewModels
 {
