@@ -191,9 +191,10 @@ namespace NorreNex.Pages
 
         protected override void OnAppearing()
         {
-            // Runs on every appearance and appends the latest page each time, so returning to this
-            // screen (for example from the editing page) adds those messages again.
-            LoadChat();
+            // The latest page is loaded only while nothing is shown, so returning to this screen (for
+            // example from the editing page) does not add those messages again.
+            if (ViewModel.Messages.Count == 0)
+                LoadChat();
             MessagingCenter.Subscribe<WebSocketWrapper, NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) =>
             {
 
@@ -225,7 +226,7 @@ namespace NorreNex.Pages
                     Navigation.PopAsync();
                 });
             });
-            MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "GroupLocalNotification", (sender) =>
+            MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification", (sender) =>
             {
                 Navigation.PopAsync();
             });
@@ -243,7 +244,7 @@ namespace NorreNex.Pages
             MessagingCenter.Unsubscribe<WebSocketWrapper, NewIncomingMessage>(this, "NewIncomingMessage");
             MessagingCenter.Unsubscribe<InputBox, Message>(this, "messageSent");
             MessagingCenter.Unsubscribe<WebSocketWrapper>(this, "BroadcastDeleted");
-            MessagingCenter.Unsubscribe<GroupNotificationBroadcastReceiver>(this, "GroupLocalNotification");
+            MessagingCenter.Unsubscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification");
             MessagingCenter.Unsubscribe<NotificationBroadcastReceiver, Friend>(this, "LocalNotification");
         }
     }

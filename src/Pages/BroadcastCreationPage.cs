@@ -71,8 +71,6 @@ namespace NorreNex.Pages
                 if (temp != null)
                     CrossLocalNotifications.Current.Show(temp.Name, arg.Text, temp);
             });
-            // The message name here is "LocalGroupNotification", while BroadcastChatPage
-            // subscribes to "GroupLocalNotification".
             MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification", (sender) =>
             {
                 Navigation.PopAsync();

@@ -127,7 +127,7 @@ namespace NorreNex.Droid.CustomRenderers
             // The native position is one ahead of the ItemsSource index: position 1 maps to item
             // 0.
             ObservableCollection<Message> tempMessage = ((NativeChatListView)Element).ItemsSource as ObservableCollection<Message>;
-            ((NativeFriendListView)Element).NotifyItemSelected(tempMessage[e.Position - 1]);
+            Element.SelectedItem = tempMessage[e.Position - 1];
         }
     }
 }

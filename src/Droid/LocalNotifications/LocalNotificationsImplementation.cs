@@ -73,9 +73,10 @@ namespace NorreNex.Droid.LocalNotifications
             intent.PutExtra("userId", friend.UserId);
 
 
-            // Request code 0 with CancelCurrent means every new message replaces the previous
-            // pending intent, so older notifications deliver this friend's extras.
-            PendingIntent pendingIntent = PendingIntent.GetBroadcast(Application.Context, 0, intent, PendingIntentFlags.CancelCurrent);
+            // Pre-increment gives each message its own id starting at 1, keeping it clear of the
+            // summary's id 0; the id is also the request code, so each notification keeps its own
+            // pending intent and friend.
+            PendingIntent pendingIntent = PendingIntent.GetBroadcast(Application.Context, ++NotificationId, intent, PendingIntentFlags.CancelCurrent);
 
                 NotificationCompat.Builder builder = new NotificationCompat.Builder(Application.Context, LOCAL_NOTIFICATION_CHANNEL_ID)
                 .SetContentTitle(title)
@@ -99,9 +100,7 @@ namespace NorreNex.Droid.LocalNotifications
 
             NotificationManager notificationManager = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
 
-            // Pre-increment gives each message its own id starting at 1, keeping it clear of the
-            // summary's id 0.
-            notificationManager.Notify(++NotificationId, builder.Build());
+            notificationManager.Notify(NotificationId, builder.Build());
 
             // The summary appears only from the second outstanding message; reposting with id 0
             // updates the same summary.

@@ -108,6 +108,7 @@ namespace NorreNex.Pages.Tab
             // stay registered.
             MessagingCenter.Unsubscribe<WebSocketWrapper, WebSockets.Messages.NewIncomingMessage>(this, "NewIncomingMessage");
             MessagingCenter.Unsubscribe<WebSocketWrapper>(this, "UpdateContact");
+            base.OnDisappearing();
         }
 
         void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
