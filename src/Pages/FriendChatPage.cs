@@ -199,7 +199,7 @@ namespace NorreNex.Pages
 					Time = arg.Time,
 					Self = true
 				};
-				if (_chatList != null)
+				if (_chatList != null && arg.SendId == _friend.UserId)
 					AddMessage (message);
 			});
 

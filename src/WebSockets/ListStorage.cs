@@ -184,6 +184,7 @@ namespace NorreNex.WebSockets
                             Name = friend.Name,
                             Nick = friend.Nick,
                             Online = friend.Online,
+                            Phone = friend.Phone,
                             UserId = friend.UserId
                         };
                         _activeFriend.Add(activeFriend);
