@@ -101,7 +101,7 @@ namespace Android.App
             return candidates.FirstOrDefault(t => t.FullName == name) ?? candidates.FirstOrDefault(t => t.Name == last);
         }
 
-        static IEnumerable<Type> Types(Assembly a)
+        internal static IEnumerable<Type> Types(Assembly a)
         {
             if (a == null)
                 return Enumerable.Empty<Type>();

@@ -36,7 +36,7 @@ namespace Firebase.Messaging
     public static class FirebaseMessagingHost
     {
         /// <summary>The app's [Service] class deriving from FirebaseMessagingService, null when it has none.</summary>
-        internal static Type ServiceType => Types(AppPackage.Assembly).FirstOrDefault(t =>
+        internal static Type ServiceType => AppPackage.Types(AppPackage.Assembly).FirstOrDefault(t =>
             typeof(FirebaseMessagingService).IsAssignableFrom(t) && !t.IsAbstract && t.IsDefined(typeof(ServiceAttribute), false));
 
         /// <summary>Creates the app's messaging service and calls OnMessageReceived on the main thread.</summary>
@@ -65,20 +65,6 @@ namespace Firebase.Messaging
                 call(service);
                 service.OnDestroy();
             });
-        }
-
-        static IEnumerable<Type> Types(Assembly a)
-        {
-            if (a == null)
-                return Enumerable.Empty<Type>();
-            try
-            {
-                return a.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                return e.Types.Where(t => t != null);
-            }
         }
     }
 }
