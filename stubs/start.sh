@@ -25,5 +25,4 @@ if ! listening; then
     done
 fi
 
-# By name: WebSocket4Net 0.15.1 now and then never sends its handshake when given a bare IP address.
-NORRENEX_WEBSOCKET_HOST="ws://localhost:$port/" HOME="$home" dotnet stubs/Device/bin/Debug/net10.0/NorreNex.Device.dll
+NORRENEX_WEBSOCKET_HOST="ws://127.0.0.1:$port/" HOME="$home" dotnet stubs/Device/bin/Debug/net10.0/NorreNex.Device.dll

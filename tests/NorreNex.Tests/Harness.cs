@@ -31,7 +31,7 @@ namespace NorreNex.Tests
             return port;
         }
 
-        public static string HostOf(int port) => $"ws://localhost:{port}/";
+        public static string HostOf(int port) => $"ws://127.0.0.1:{port}/";
 
         public ChatServer(int port = 0)
         {

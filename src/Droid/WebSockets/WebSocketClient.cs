@@ -1,5 +1,8 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using NorreNex.WebSockets;
+using SuperSocket.ClientEngine;
 using WebSocket4Net;
 
 namespace NorreNex.Droid.WebSockets
@@ -45,7 +48,7 @@ namespace NorreNex.Droid.WebSockets
 
         public void Open(string url, string protocol = null)
         {
-            var socket = new WebSocket(url, protocol ?? string.Empty);
+            var socket = new WebSocket(url, protocol ?? string.Empty) { Proxy = new DirectConnector() };
             var opened = false;
             webSocket = socket;
             closedByApp = false;
@@ -106,6 +109,32 @@ namespace NorreNex.Droid.WebSockets
             webSocket?.Dispose();
             webSocket = null;
             OnDispose?.Invoke(this);
+        }
+
+        /// <summary>
+        /// Connects the TCP socket that WebSocket4Net then speaks over. Its own connect
+        /// (SuperSocket.ClientEngine 0.9.0) now and then never completes on .NET: it drops a connect
+        /// to an address that completes at once, and may take one name lookup twice.
+        /// </summary>
+        private class DirectConnector : IProxyConnector
+        {
+            public event EventHandler<ProxyEventArgs> Completed;
+
+            public async void Connect(EndPoint remoteEndPoint)
+            {
+                var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+                try
+                {
+                    await socket.ConnectAsync(remoteEndPoint);
+                }
+                catch (Exception e)
+                {
+                    socket.Dispose();
+                    Completed?.Invoke(this, new ProxyEventArgs(e));
+                    return;
+                }
+                Completed?.Invoke(this, new ProxyEventArgs(socket));
+            }
         }
     }
 }
