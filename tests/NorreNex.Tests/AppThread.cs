@@ -11,6 +11,7 @@ namespace NorreNex.Tests
     public sealed class AppThread : IDisposable
     {
         readonly string home = Directory.CreateTempSubdirectory("norrenex-rules-").FullName;
+        readonly string previousHome = Environment.GetEnvironmentVariable("HOME");
         readonly List<Exception> errors = new List<Exception>();
 
         public AppThread()
@@ -38,6 +39,7 @@ namespace NorreNex.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("HOME", previousHome);
             try { Directory.Delete(home, true); } catch (IOException) { }
         }
     }
