@@ -141,7 +141,7 @@ namespace NorreNex.Tests
         /// <summary>The number of the first target of the last screen whose line holds the text.</summary>
         public int Target(string text)
         {
-            foreach (var line in Screen.Split('\n'))
+            foreach (var line in Screen.Split('\n').Select(l => l.TrimStart()))
                 if (line.StartsWith("[") && line.Contains(text))
                     return int.Parse(line.Substring(1, line.IndexOf(']') - 1));
             Assert.Fail($"no target '{text}' on:\n{Screen}");

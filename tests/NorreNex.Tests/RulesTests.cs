@@ -273,6 +273,13 @@ namespace NorreNex.Tests
                 connection.Receive("{\"code\":\"GETMEX_R\",\"res\":1,\"messages\":[]}");
             });
             Assert.Equal(new[] { "connectionGranted", "MessageListReceived" }, heard);
+
+            // The lists synced, the push token Firebase gave the manager goes with the subscription.
+            app.Run(() => connection.Receive("{\"code\":\"GETBRO_R\",\"res\":1,\"broadcastList\":[]}"));
+            var token = NorreNex.FirebasePushNotification.CrossFirebasePushNotification.Current.Token;
+            Assert.False(string.IsNullOrEmpty(token));
+            Assert.Contains($"\"code\":\"SUB_C\"", connection.Sent.Single());
+            Assert.Contains($"\"nRegistrationId\":\"{token}\"", connection.Sent.Single());
             foreach (var name in names)
                 MessagingCenter.Unsubscribe<WebSocketWrapper>(subscriber, name);
             MessagingCenter.Unsubscribe<WebSocketWrapper, Message[]>(subscriber, "MessageListReceived");
