@@ -1,0 +1,33 @@
+using Xunit;
+
+namespace NorreNex.Tests
+{
+    public class ConnectivityTests
+    {
+        [Fact]
+        public void NetworkOffClosesAndOffersRetryNetworkOnConnectsAgain()
+        {
+            using var server = new ChatServer();
+            using var mario = new Phone(server.Host);
+            using var giulia = new Phone(server.Host);
+            mario.Login("mario", "mario123");
+            giulia.Login("giulia", "giulia123");
+            mario.Tap("scheda \"Contatti\"");
+            giulia.Tap("scheda \"Contatti\"");
+            giulia.WaitFor("Image=\"userOnPhone.png\" Text=\"Mario Rossi\"");
+
+            mario.Do("net off");
+            mario.WaitFor(s => s.Contains("messaggio \"Connessione al servizio non disponibile.\"")
+                && s.Contains("pulsante \"Riprova\"") && s.Contains("pulsante \"Annulla\""));
+            giulia.WaitFor("Image=\"userOffPhone.png\" Text=\"Mario Rossi\"");
+
+            mario.Do("net on");
+            giulia.WaitFor("Image=\"userOnPhone.png\" Text=\"Mario Rossi\"");
+            giulia.Tap("Text=\"Mario Rossi\"");
+            giulia.WaitFor("pulsante \"Invia\"");
+            giulia.Type("campo \"\"", "sei tornato");
+            giulia.Tap("pulsante \"Invia\"");
+            mario.WaitFor("Text=\"Giulia Bianchi\" Text1=\"sei tornato\"");
+        }
+    }
+}
