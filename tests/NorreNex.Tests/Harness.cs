@@ -51,7 +51,8 @@ namespace NorreNex.Tests
 
         public void Dispose()
         {
-            try { process.Kill(true); } catch (InvalidOperationException) { }
+            // Gone before the port is free for the next server.
+            try { process.Kill(true); process.WaitForExit(); } catch (InvalidOperationException) { }
             process.Dispose();
         }
     }
