@@ -22,7 +22,7 @@ namespace NorreNex.Tests
                     other.Tap("scheda \"Impostazioni\"");
                     phone.WaitFor("interruttore acceso");
                     other.WaitFor("interruttore acceso");
-                    phone.Do("tap " + Number(phone.Screen, "interruttore", false));
+                    phone.Tap("interruttore acceso");
                     phone.WaitFor("interruttore spento");
                     other.Tap("scheda \"Chat\"");
                     other.Tap("scheda \"Impostazioni\"");
@@ -50,17 +50,17 @@ namespace NorreNex.Tests
         }
 
         /// <summary>Taps the settings cell that holds the text.</summary>
-        static void TapCell(Phone phone, string text) => phone.Do("tap " + Number(phone.WaitFor(text), text, true));
+        static void TapCell(Phone phone, string text) => phone.Do("tap " + Cell(phone.WaitFor(text), text));
 
-        /// <summary>The number of the view holding the text inside a settings cell, or of its cell.</summary>
-        static int Number(string screen, string text, bool cell)
+        /// <summary>The number of the cell whose views hold the text.</summary>
+        static int Cell(string screen, string text)
         {
             var number = 0;
             foreach (var line in screen.Split('\n'))
             {
                 var target = line.TrimStart();
                 if (!target.StartsWith("[")) continue;
-                if (!line.StartsWith(" ") || !cell) number = int.Parse(target.Substring(1, target.IndexOf(']') - 1));
+                if (!line.StartsWith(" ")) number = int.Parse(target.Substring(1, target.IndexOf(']') - 1));
                 if (line.StartsWith(" ") && line.Contains(text)) return number;
             }
             Assert.Fail($"no '{text}' in a cell of:\n{screen}");
