@@ -27,12 +27,8 @@ namespace NorreNex.Tests
 
         static void Write(Phone phone, string friend, string text)
         {
-            phone.Tap("scheda \"Contatti\"");
-            phone.WaitFor($"Text=\"{friend}\"");
-            phone.Tap($"Text=\"{friend}\"");
-            phone.WaitFor($"titolo \"{friend}\"");
-            phone.Type("campo \"\"", text);
-            phone.Tap("pulsante \"Invia\"");
+            ChatSteps.OpenChat(phone, friend);
+            ChatSteps.Send(phone, text);
             phone.WaitFor($"TextMessages=\"{text}\"");
             phone.Do("back");
         }

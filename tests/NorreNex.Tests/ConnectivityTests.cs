@@ -23,10 +23,8 @@ namespace NorreNex.Tests
 
             mario.Do("net on");
             giulia.WaitFor("Image=\"userOnPhone.png\" Text=\"Mario Rossi\"");
-            giulia.Tap("Text=\"Mario Rossi\"");
-            giulia.WaitFor("pulsante \"Invia\"");
-            giulia.Type("campo \"\"", "sei tornato");
-            giulia.Tap("pulsante \"Invia\"");
+            ChatSteps.OpenChat(giulia, "Mario Rossi");
+            ChatSteps.Send(giulia, "sei tornato");
             mario.WaitFor("Text=\"Giulia Bianchi\" Text1=\"sei tornato\"");
         }
     }

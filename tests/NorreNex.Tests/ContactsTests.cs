@@ -19,26 +19,17 @@ namespace NorreNex.Tests
                 giulia.Login("giulia", "giulia123");
                 mario.WaitFor("Image=\"userOn.png\" Text=\"Giulia Bianchi\"");
 
-                giulia.Tap("scheda \"Contatti\"");
-                giulia.WaitFor("Text=\"Mario Rossi\"");
-                giulia.Tap("Text=\"Mario Rossi\"");
-                giulia.WaitFor("pulsante \"Invia\"");
-                Send(giulia, "ciao");
+                ChatSteps.OpenChat(giulia, "Mario Rossi");
+                ChatSteps.Send(giulia, "ciao");
                 mario.WaitFor("Text=\"Giulia Bianchi\" Text1=\"ciao\"");
                 // A message newer than the one already seen is shown in bold.
-                Send(giulia, "ci sei?");
+                ChatSteps.Send(giulia, "ci sei?");
                 mario.WaitFor("Text=\"Giulia Bianchi\"(grassetto) Text1=\"ci sei?\"(grassetto)");
             }
             mario.WaitFor("Image=\"userOff.png\" Text=\"Giulia Bianchi\"");
 
             mario.Tap("Text=\"Giulia Bianchi\"");
             mario.WaitFor(s => s.Contains("titolo \"Giulia Bianchi\"") && s.Contains("TextMessages=\"ci sei?\""));
-        }
-
-        static void Send(Phone phone, string text)
-        {
-            phone.Type("campo \"\"", text);
-            phone.Tap("pulsante \"Invia\"");
         }
     }
 }
