@@ -58,7 +58,9 @@ namespace NorreNex.WebSockets
         
         public void Init()
         {
-            //Get the instance of the websocket connection and assign event handlers
+            //Get the instance of the websocket connection and assign event handlers; the previous one is
+            //disposed, or it goes on handing its messages to this wrapper too
+            connection?.Dispose();
             connection = WebSocketFactory.Create();
             connection.OnLog += Connection_OnLog;
             connection.OnError += Connection_OnError;

@@ -9,7 +9,9 @@ namespace NorreNex.Tests
         {
             using var server = new ChatServer();
             using var phone = new Phone(server.Host);
+            using var giulia = new Phone(server.Host);
             phone.Login("mario", "mario123");
+            giulia.Login("giulia", "giulia123");
 
             // From the home screen, the notification's tap starts the app on Giulia's chat.
             phone.Do("back");
@@ -18,6 +20,12 @@ namespace NorreNex.Tests
             phone.WaitFor("notifica \"Giulia Bianchi\" \"Ciao\"");
             phone.Tap("notifica \"Giulia Bianchi\" \"Ciao\"");
             phone.WaitFor(s => s.Contains("titolo \"Giulia Bianchi\"") && s.Contains("pulsante \"Meno recenti\""));
+
+            // The started app's connection is the only one: her next message is shown once.
+            ChatSteps.OpenChat(giulia, "Mario Rossi");
+            ChatSteps.Send(giulia, "eccomi");
+            giulia.WaitFor(s => ChatSteps.Row(s, "eccomi").EndsWith(ChatSteps.Cyan));
+            Assert.Equal(new[] { "eccomi" }, ChatSteps.Texts(phone.WaitFor("TextMessages=\"eccomi\"")));
         }
     }
 }
