@@ -33,6 +33,8 @@ namespace NorreNex.Tests
             mario.Tap("notifica \"Luca Verdi\" \"tre\"");
             mario.WaitFor(s => s.Contains("titolo \"Luca Verdi\"")
                 && ChatSteps.Texts(s).SequenceEqual(new[] { "uno", "due", "tre" }));
+            mario.Tap("azione icona \"call.png\"");
+            mario.WaitFor("--- uri \"tel:+39 347 7654321\"");
         }
     }
 }

@@ -71,6 +71,7 @@ namespace NorreNex.Droid.LocalNotifications
             intent.PutExtra("name", friend.Name);
             intent.PutExtra("nick", friend.Nick);
             intent.PutExtra("userId", friend.UserId);
+            intent.PutExtra("phone", friend.Phone);
 
 
             // Pre-increment gives each message its own id starting at 1, keeping it clear of the

@@ -19,10 +19,11 @@ namespace NorreNex.Droid.LocalNotifications
             var name = intent.Extras.GetString("name");
             var nick = intent.Extras.GetString("nick");
             var userId = intent.Extras.GetString("userId");
+            var phone = intent.Extras.GetString("phone");
 
             var friend = new Friend()
             {
-                Name = name, Nick = nick, UserId = userId
+                Name = name, Nick = nick, UserId = userId, Phone = phone
             };
 
             // Shared Xamarin.Forms screens subscribe to this key to open the chat with this
