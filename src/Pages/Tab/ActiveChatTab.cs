@@ -83,29 +83,23 @@ namespace NorreNex.Pages.Tab
 			ViewModel.LoadItemsCommand.Execute(null);
 
 			// Reloads follow new messages and contact changes while the tab is shown.
-			MessagingCenter.Subscribe<WebSocketWrapper, WebSockets.Messages.NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) =>
+			MessagingCenter.Subscribe<WebSocketWrapper, WebSockets.Messages.NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) => Reload());
+			MessagingCenter.Subscribe<WebSocketWrapper>(this, "UpdateContact", (sender) => Reload());
+		}
+
+		/// <summary>
+		/// The reload runs on the main thread, where the bound collection may be changed.
+		/// </summary>
+		private void Reload()
+		{
+			Device.BeginInvokeOnMainThread(() =>
 			{
-				Device.BeginInvokeOnMainThread(() =>
+				if(listView != null)
 				{
-					if(listView != null)
-					{
-						listView.BeginRefresh();
-						ViewModel.LoadItemsCommand.Execute(null);
-						listView.EndRefresh();
-					}
-				});
-			});
-			MessagingCenter.Subscribe<WebSocketWrapper>(this, "UpdateContact", (sender) =>
-			{
-				Device.BeginInvokeOnMainThread(() =>
-				{
-					if(listView != null)
-					{
-						listView.BeginRefresh();
-						ViewModel.LoadItemsCommand.Execute(null);
-						listView.EndRefresh();
-					}
-				});
+					listView.BeginRefresh();
+					ViewModel.LoadItemsCommand.Execute(null);
+					listView.EndRefresh();
+				}
 			});
 		}
 
