@@ -191,6 +191,7 @@ namespace NorreNex.Pages
 
         protected override void OnAppearing()
         {
+            base.OnAppearing();
             // The latest page is loaded only while nothing is shown, so returning to this screen (for
             // example from the editing page) does not add those messages again.
             if (ViewModel.Messages.Count == 0)
@@ -246,6 +247,7 @@ namespace NorreNex.Pages
             MessagingCenter.Unsubscribe<WebSocketWrapper>(this, "BroadcastDeleted");
             MessagingCenter.Unsubscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification");
             MessagingCenter.Unsubscribe<NotificationBroadcastReceiver, Friend>(this, "LocalNotification");
+            base.OnDisappearing();
         }
     }
 }

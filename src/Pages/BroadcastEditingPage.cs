@@ -118,8 +118,9 @@ namespace NorreNex.Pages
         {
             base.OnAppearing();
 
-            // Friends is empty only on the first appearance, so the preselection and the
-            // subscriptions are set up once, not each time the page comes back into view.
+            // Friends is empty only on the first appearance, so the preselection is set up once; the
+            // subscriptions, removed on each disappearance, are made again each time the page comes
+            // back into view.
             if (ViewModel != null && ViewModel.Friends.Count == 0)
             {
                 // Splitting by ';' matches the format made by MakeUsersListString.
@@ -134,31 +135,31 @@ namespace NorreNex.Pages
                 ViewModel.FriendsSelected = friends;
                 
                 ViewModel.LoadItemsCommand.Execute(null);
-                
-                MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification", sender =>
-                {
-                    Navigation.PopAsync();
-                });
-                
-                MessagingCenter.Subscribe<NotificationBroadcastReceiver, Friend>(this, "LocalNotification", async (sender, arg) =>
-                {
-                    // Removes the top two pages of the stack before opening the chat, so Back from
-                    // the chat does not return to this editor.
-                    Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
-                    Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
-                    await Navigation.PushAsync(new FriendChatPage(arg));
-                });
-                
-                MessagingCenter.Subscribe<WebSocketWrapper, NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) =>
-                {
-                    var friend = ListStorage.Instance.Friends.SingleOrDefault(f =>
-                        f.UserId == arg.SendId);
-                    if (friend != null)
-                    {
-                        CrossLocalNotifications.Current.Show(friend.Name, arg.Text, friend, 0);
-                    }
-                });
             }
+
+            MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification", sender =>
+            {
+                Navigation.PopAsync();
+            });
+            
+            MessagingCenter.Subscribe<NotificationBroadcastReceiver, Friend>(this, "LocalNotification", async (sender, arg) =>
+            {
+                // Removes the top two pages of the stack before opening the chat, so Back from
+                // the chat does not return to this editor.
+                Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
+                Navigation.RemovePage(Navigation.NavigationStack[Navigation.NavigationStack.Count - 1]);
+                await Navigation.PushAsync(new FriendChatPage(arg));
+            });
+            
+            MessagingCenter.Subscribe<WebSocketWrapper, NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) =>
+            {
+                var friend = ListStorage.Instance.Friends.SingleOrDefault(f =>
+                    f.UserId == arg.SendId);
+                if (friend != null)
+                {
+                    CrossLocalNotifications.Current.Show(friend.Name, arg.Text, friend, 0);
+                }
+            });
         }
 
         protected override void OnDisappearing()

@@ -61,6 +61,8 @@ namespace NorreNex.Tests
             ChatSteps.Send(mario, "dopo");
             giulia.WaitFor(s => ChatSteps.Texts(s).SequenceEqual(parts.Prepend("prima").Append("dopo")));
             luca.WaitFor(s => ChatSteps.Texts(s).SequenceEqual(new[] { "dopo" }));
+            // Back from the editing page, the list's chat shows each message once.
+            mario.WaitFor(s => ChatSteps.Texts(s).SequenceEqual(parts.Prepend("prima").Append("dopo")));
 
             // Opened again: the latest 20, the older one on top.
             mario.Do("back");
@@ -69,6 +71,16 @@ namespace NorreNex.Tests
             mario.WaitFor(s => ChatSteps.Texts(s).SequenceEqual(parts.Append("dopo")));
             mario.Tap("pulsante \"Meno recenti\"");
             mario.WaitFor(s => ChatSteps.Texts(s).SequenceEqual(parts.Prepend("prima").Append("dopo")));
+
+            // The network lost on the list's chat: the retry dialog; back on, the app connects again.
+            giulia.Do("back");
+            giulia.WaitFor("Image=\"userOnPhone.png\" Text=\"Mario Rossi\"");
+            mario.Do("net off");
+            mario.WaitFor("messaggio \"Connessione al servizio non disponibile.\"");
+            giulia.WaitFor("Image=\"userOffPhone.png\" Text=\"Mario Rossi\"");
+            mario.Do("net on");
+            giulia.WaitFor("Image=\"userOnPhone.png\" Text=\"Mario Rossi\"");
+            mario.Tap("pulsante \"Riprova\"");
 
             mario.Tap("azione \"Elimina\"");
             mario.WaitFor("messaggio \"Vuoi cancellare questa lista di distribuzione?\"");
