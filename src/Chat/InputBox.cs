@@ -84,7 +84,7 @@ namespace NorreNex.Chat
             System.DateTime startDate = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
             // Whole seconds since 1970, with fractions dropped by the cast. Every part of a split
             // message gets the same Time.
-            long timeDifference = (long)((System.DateTime.Now - startDate).TotalSeconds);
+            long timeDifference = (long)((System.DateTime.UtcNow - startDate).TotalSeconds);
             
             // A message of exactly MAX_LENGTH characters goes out as one message. Longer text
             // becomes one Message per part, sent in the order SplitEvery returns them.

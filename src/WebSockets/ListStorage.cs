@@ -74,19 +74,18 @@ namespace NorreNex.WebSockets
             _friends.Clear();
             _activeFriend.Clear();
 
-            // The refill is skipped if the list already has items when it runs, for example from
-            // an earlier queued refill.
+            // The refill replaces what an earlier queued refill added, so the newest list is the
+            // one shown.
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_friends.Count == 0)
+                _friends.Clear();
+                _activeFriend.Clear();
+                foreach (var friend_tmp in friends)
                 {
-                    foreach (var friend_tmp in friends)
+                    _friends.Add(friend_tmp);
+                    if (friend_tmp.LastMessage != "")
                     {
-                        _friends.Add(friend_tmp);
-                        if (friend_tmp.LastMessage != "")
-                        {
-                            _activeFriend.Add(friend_tmp);
-                        }
+                        _activeFriend.Add(friend_tmp);
                     }
                 }
             });         
@@ -104,12 +103,10 @@ namespace NorreNex.WebSockets
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_broadcasts.Count == 0)
+                _broadcasts.Clear();
+                foreach (var broadcast in broadcasts)
                 {
-                    foreach (var broadcast in broadcasts)
-                    {
-                        _broadcasts.Add(broadcast);
-                    }
+                    _broadcasts.Add(broadcast);
                 }
             });
 
@@ -123,7 +120,7 @@ namespace NorreNex.WebSockets
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                var friend = _friends.SingleOrDefault(f => f.UserId == updateContactMessage.UserId);
+                var friend = _friends?.SingleOrDefault(f => f.UserId == updateContactMessage.UserId);
                 if (friend != null)
                 {
                     friend.Online = updateContactMessage.Online;
@@ -141,7 +138,7 @@ namespace NorreNex.WebSockets
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                var friend = _friends.SingleOrDefault(f => f.UserId == userId);
+                var friend = _friends?.SingleOrDefault(f => f.UserId == userId);
                 if (friend != null)
                 {
                     friend.LastMessage = "";
@@ -161,7 +158,7 @@ namespace NorreNex.WebSockets
                 // Unix seconds, cut to int to match LastMessageDateTime.
                 int now = (int)UTCTime.ToUnixTimeSeconds();
 
-                var friend = _friends.SingleOrDefault(f => f.UserId == userId);
+                var friend = _friends?.SingleOrDefault(f => f.UserId == userId);
                 // A userId not in Friends is ignored and no active entry is created.
                 if (friend != null)
                 {

@@ -81,6 +81,19 @@ namespace NorreNex.Tests
         }
 
         [Fact]
+        public void ListStorage_UpdatesBeforeTheFirstSynchronisationAreIgnored()
+        {
+            File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "friendsList.obj"));
+            app.Run(() =>
+            {
+                var storage = new ListStorage();
+                storage.UpdateContact(new UpdateContactMessage { UserId = "2", Online = true });
+                storage.UpdateLastMessage("ciao", "2");
+                storage.DeleteChat("2");
+            });
+        }
+
+        [Fact]
         public void ListStorage_BroadcastListsAreAddedEditedAndDeleted()
         {
             ListStorage storage = null;
@@ -113,7 +126,8 @@ namespace NorreNex.Tests
             Assert.Equal(("8", 1, 100L), (first.MessageId, first.Status, first.Time));
             Assert.Equal("", second.MessageId);
 
-            app.Run(() => { Update("9", 1, 101); Update("7", 3, 102); Update("99", 2, 103); });
+            // "7" is confirmed already: its update is not taken by the pending one.
+            app.Run(() => { Update("7", 3, 102); Update("9", 1, 101); Update("99", 2, 103); });
             Assert.Equal(new[] { ("7", 3, 102L), ("8", 1, 100L), ("9", 1, 101L) }, vm.Messages.Select(m => (m.MessageId, m.Status, m.Time)));
         }
 
@@ -149,6 +163,10 @@ namespace NorreNex.Tests
             var subscriber = new object();
             Entry entry = null;
             Button button = null;
+            // A phone in Italy: the time sent is still UTC seconds since 1970.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Rome");
+            TimeZoneInfo.ClearCachedData();
             app.Run(() =>
             {
                 var box = new InputBox();
@@ -159,8 +177,11 @@ namespace NorreNex.Tests
                 entry.Text = new string('a', 1024) + "b";
                 button.SendClicked();
             });
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
             Assert.Equal(new[] { new string('a', 1024), "b" }, sent.Select(m => m.Text));
             Assert.All(sent, m => Assert.Equal(("", true), (m.MessageId, m.IsMine)));
+            Assert.All(sent, m => Assert.InRange(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - m.Time, 0, 2));
             Assert.Equal("", entry.Text);
 
             // Spaces around are trimmed before the length is checked.

@@ -130,10 +130,10 @@ namespace NorreNex.Pages.ViewModels
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // A message with an empty MessageId is treated as sent locally but not yet
-                    // confirmed; the first status update goes to the first such message and gives
-                    // it the server id, so updates are expected in the same order the messages
-                    // were sent.
-                    Chat.Message msg = Messages.FirstOrDefault(m => m.MessageId == "");
+                    // confirmed; a status update whose id no message has yet goes to the first such
+                    // message and gives it the server id, so updates are expected in the same order
+                    // the messages were sent.
+                    Chat.Message msg = Messages.Any(m => m.MessageId == message.MessageId) ? null : Messages.FirstOrDefault(m => m.MessageId == "");
                     if (msg != null)
                     {
                         msg.MessageId = message.MessageId;
@@ -142,8 +142,8 @@ namespace NorreNex.Pages.ViewModels
                     }
                     else
                     {
-                        // When no message is pending, the update is matched by id and only changes
-                        // status and time; an update for an unknown id is ignored.
+                        // Otherwise the update is matched by id and only changes status and time; an
+                        // update for an unknown id is ignored.
                         msg = Messages.FirstOrDefault(m => m.MessageId == message.MessageId);
                         if (msg != null)
                         {
