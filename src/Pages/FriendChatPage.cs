@@ -80,7 +80,7 @@ namespace NorreNex.Pages
 		private void AddCollectionChangeHandler ()
 		{
 			ViewModel.Messages.CollectionChanged += (object sender, NotifyCollectionChangedEventArgs e) => {
-				if (e.NewStartingIndex != 0)
+				if (e.NewStartingIndex > 0)
 					_chatList.ScrollTo (ViewModel.Messages.Last (), ScrollToPosition.End, false);
 			};
 		}
@@ -211,6 +211,7 @@ namespace NorreNex.Pages
 
 			MessagingCenter.Subscribe<WebSocketWrapper> (this, "connectionGranted", sender => {
 				Device.BeginInvokeOnMainThread (() => {
+					ViewModel.Messages.Clear ();
 					LoadChat ();
 				});
 			});

@@ -26,6 +26,16 @@ namespace NorreNex.Tests
             ChatSteps.OpenChat(giulia, "Mario Rossi");
             ChatSteps.Send(giulia, "sei tornato");
             mario.WaitFor("Text=\"Giulia Bianchi\" Text1=\"sei tornato\"");
+
+            // Lost and back in an open chat: it loads again what came meanwhile, each message once.
+            giulia.Do("net off");
+            mario.WaitFor("Image=\"userOff.png\" Text=\"Giulia Bianchi\"");
+            mario.Tap("pulsante \"Riprova\"");
+            ChatSteps.OpenChat(mario, "Giulia Bianchi");
+            ChatSteps.Send(mario, "mentre eri via");
+            giulia.Do("net on");
+            var screen = giulia.WaitFor("TextMessages=\"mentre eri via\"");
+            Assert.Equal(new[] { "sei tornato", "mentre eri via" }, ChatSteps.Texts(screen));
         }
     }
 }

@@ -75,13 +75,17 @@ namespace NorreNex.Tests
             mario.WaitFor(s => ChatSteps.Row(s, "tre").Contains("NameText=\"Giulia:\""));
             giulia.WaitFor(s => ChatSteps.Row(s, "tre").EndsWith("\"✔✔\"" + ChatSteps.Cyan));
 
-            // Sent from Giulia's other phone: in italics on this one.
+            // Sent from Giulia's other phone: in italics on this one, and only in the chat it went to.
             using (var other = new Phone(server.Host))
             {
                 other.Login("giulia", "giulia123");
+                ChatSteps.OpenChat(other, "Luca Verdi");
+                ChatSteps.Send(other, "a Luca");
+                other.Do("back");
                 ChatSteps.OpenChat(other, "Mario Rossi");
                 ChatSteps.Send(other, "quattro");
-                giulia.WaitFor(s => ChatSteps.Row(s, "quattro").Contains("TextMessages=\"quattro\"(corsivo) "));
+                var shown = giulia.WaitFor(s => ChatSteps.Row(s, "quattro").Contains("TextMessages=\"quattro\"(corsivo) "));
+                Assert.DoesNotContain("a Luca", ChatSteps.Texts(shown));
             }
 
             giulia.Tap("azione icona \"call.png\"");
