@@ -43,9 +43,9 @@ namespace NorreNex.CustomRenderers
             declaringType: typeof(NativeFriendCell),
             defaultValue: false);
 
-        public string Online
+        public bool Online
         {
-            get { return (string)GetValue(OnlineProperty); }
+            get { return (bool)GetValue(OnlineProperty); }
             set { SetValue(OnlineProperty, value); }
         }
     }

@@ -81,7 +81,8 @@ namespace NorreNex.WebSockets
             // Open the connection
             connection.Open(WEBSOCKET_HOST);
 
-            //Wait until it connects or fails. Send a message on connect
+            //Wait until it connects, fails or times out. Send a message on connect
+            Timeout();
             while (!connection.IsOpen && !Failed)
                 await Task.Delay(10);
 
@@ -536,7 +537,8 @@ namespace NorreNex.WebSockets
             // Open the connection
             connection.Open(WEBSOCKET_HOST);
 
-            //Wait until it connects or fails
+            //Wait until it connects, fails or times out
+            Timeout();
             while (!connection.IsOpen && !Failed)
                 await Task.Delay(10);
 

@@ -18,9 +18,8 @@ namespace NorreNex.Droid.CustomRenderers
 
             if (Control != null)
             {
-                // Assignment replaces every other paint flag, leaving underline as the only one
-                // set.
-                Control.PaintFlags = PaintFlags.UnderlineText;
+                // Underline is added to the paint flags already set.
+                Control.PaintFlags |= PaintFlags.UnderlineText;
 
                 // Reapplies the Forms TextColor to the native view once, when the element is
                 // attached.
