@@ -71,8 +71,6 @@ namespace NorreNex.WebSockets
             {
                 _friends = new ObservableCollection<Friend>();
             }
-            _friends.Clear();
-            _activeFriend.Clear();
 
             // The refill replaces what an earlier queued refill added, so the newest list is the
             // one shown.
@@ -99,7 +97,6 @@ namespace NorreNex.WebSockets
             {
                 _broadcasts = new ObservableCollection<Broadcast>();
             }
-            _broadcasts.Clear();
 
             Device.BeginInvokeOnMainThread(() =>
             {
