@@ -15,8 +15,8 @@ namespace NorreNex.Droid
         /// <summary>
         /// Xamarin.Android calls this constructor when it wraps the Java-side application object.
         /// </summary>
-        public MainApplication(IntPtr handle, JniHandleOwnership transer)
-          : base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer)
+          : base(handle, transfer)
         {
         }
 

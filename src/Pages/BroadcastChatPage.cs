@@ -32,20 +32,20 @@ namespace NorreNex.Pages
             Title = broadcast.Name;
             BindingContext = new Pages.ViewModels.ChatViewModel();
 
-            ToolbarItem toolbarItem1 = new ToolbarItem
+            ToolbarItem editItem = new ToolbarItem
             {
                 Text = "Modifica",
                 Command = new Command(EditBroadcast),
                 Order = ToolbarItemOrder.Secondary,
             };
-            ToolbarItem toolbarItem2 = new ToolbarItem
+            ToolbarItem deleteItem = new ToolbarItem
             {
                 Text = "Elimina",
                 Command = new Command(DeleteBroadcast),
                 Order = ToolbarItemOrder.Secondary,
             };
-            ToolbarItems.Add(toolbarItem1);
-            ToolbarItems.Add(toolbarItem2);
+            ToolbarItems.Add(editItem);
+            ToolbarItems.Add(deleteItem);
 
             _chatList = new NativeChatListView()
             {
@@ -100,7 +100,7 @@ namespace NorreNex.Pages
         {
             // One-shot subscription: it removes itself after the first reply, so each click
             // handles exactly one page of older messages.
-            MessagingCenter.Subscribe<WebSocketWrapper, Message[]>(this, "BroadcastMessageListReceived", (senderZwei, arg) =>
+            MessagingCenter.Subscribe<WebSocketWrapper, Message[]>(this, "BroadcastMessageListReceived", (wrapper, arg) =>
             {
                 foreach (Message msg in arg)
                 {
@@ -200,9 +200,9 @@ namespace NorreNex.Pages
             {
 
                 // SingleOrDefault throws if two friends share the same UserId.
-                Friend temp = ListStorage.Instance.Friends.SingleOrDefault(f => f.UserId == arg.SendId);
-                if (temp != null)
-                    CrossLocalNotifications.Current.Show(temp.Name, arg.Text, temp);
+                Friend friend = ListStorage.Instance.Friends.SingleOrDefault(f => f.UserId == arg.SendId);
+                if (friend != null)
+                    CrossLocalNotifications.Current.Show(friend.Name, arg.Text, friend);
             });
             MessagingCenter.Subscribe<InputBox, Message>(this, "messageSent", (sender, model) =>
             {

@@ -67,9 +67,9 @@ namespace NorreNex.Pages
             MessagingCenter.Subscribe<WebSocketWrapper, NewIncomingMessage>(this, "NewIncomingMessage", (sender, arg) =>
             {
 
-                Friend temp = ListStorage.Instance.Friends.SingleOrDefault(f => f.UserId == arg.SendId);
-                if (temp != null)
-                    CrossLocalNotifications.Current.Show(temp.Name, arg.Text, temp);
+                Friend friend = ListStorage.Instance.Friends.SingleOrDefault(f => f.UserId == arg.SendId);
+                if (friend != null)
+                    CrossLocalNotifications.Current.Show(friend.Name, arg.Text, friend);
             });
             MessagingCenter.Subscribe<GroupNotificationBroadcastReceiver>(this, "LocalGroupNotification", (sender) =>
             {

@@ -28,7 +28,7 @@ namespace NorreNex.Pages
             Title = "NorreNex";
             _userIdFromNotification = userId;
 
-            var imageLayout = new Image
+            var logoImage = new Image
             {
                 Source = ImageSource.FromFile("norrenex.png"),
                 Aspect = Aspect.AspectFit,
@@ -49,7 +49,7 @@ namespace NorreNex.Pages
                 Spacing = 20
             };
             
-            stackLayout.Children.Add(imageLayout);
+            stackLayout.Children.Add(logoImage);
             stackLayout.Children.Add(activityIndicator);
 
             Content = stackLayout;

@@ -18,7 +18,7 @@ namespace NorreNex.WebSockets
         private const string FILE_FRIENDSLIST_PATH = "friendsList.obj";
         private const string FILE_BROADCASTLIST_PATH = "broadcastsList.obj";
 
-        private static ListStorage friendsList;
+        private static ListStorage listStorage;
 
         private ObservableCollection<Friend> _friends;
         private ObservableCollection<Friend> _activeFriend;
@@ -31,20 +31,20 @@ namespace NorreNex.WebSockets
         {
             get
             {
-                if (friendsList == null)
+                if (listStorage == null)
                 {
-                    friendsList = new ListStorage();
+                    listStorage = new ListStorage();
                 }
-                return friendsList;
+                return listStorage;
             }
         }
 
         public ListStorage()
         {
-            var friensListSerialized = DependencyService.Get<IObjectStorage>().LoadObject(FILE_FRIENDSLIST_PATH);
+            var friendsListSerialized = DependencyService.Get<IObjectStorage>().LoadObject(FILE_FRIENDSLIST_PATH);
             // _friends and _broadcasts stay null when nothing is deserialised; the Save methods
             // create them. _activeFriend is never null.
-            _friends = JsonConvert.DeserializeObject<ObservableCollection<Friend>>(friensListSerialized);
+            _friends = JsonConvert.DeserializeObject<ObservableCollection<Friend>>(friendsListSerialized);
             _activeFriend = new ObservableCollection<Friend>();
 
             if (_friends != null)
@@ -78,12 +78,12 @@ namespace NorreNex.WebSockets
             {
                 _friends.Clear();
                 _activeFriend.Clear();
-                foreach (var friend_tmp in friends)
+                foreach (var friend in friends)
                 {
-                    _friends.Add(friend_tmp);
-                    if (friend_tmp.LastMessage != "")
+                    _friends.Add(friend);
+                    if (friend.LastMessage != "")
                     {
-                        _activeFriend.Add(friend_tmp);
+                        _activeFriend.Add(friend);
                     }
                 }
             });         

@@ -182,9 +182,9 @@ namespace NorreNex.WebSockets
                         //salvo broadcast list
                         ListStorage.Instance.SaveBroadcastList(bsmessage.BroadcastsList);
 
-                        var homefolder = Device.RuntimePlatform;
+                        var platform = Device.RuntimePlatform;
                         MobileOS device;
-                        switch (homefolder)
+                        switch (platform)
                         {
                             case "iOS":
                                 device = MobileOS.iOSMessenger;

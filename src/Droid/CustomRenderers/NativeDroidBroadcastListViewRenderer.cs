@@ -54,8 +54,8 @@ namespace NorreNex.Droid.CustomRenderers
         {
             // The native position is one ahead of the ItemsSource index: position 1 maps to item
             // 0.
-            ObservableCollection<Broadcast> tempBroadcast = ((NativeBroadcastListView)Element).ItemsSource as ObservableCollection<Broadcast>;
-            ((NativeBroadcastListView)Element).NotifyItemSelected(tempBroadcast[e.Position - 1]);
+            ObservableCollection<Broadcast> broadcasts = ((NativeBroadcastListView)Element).ItemsSource as ObservableCollection<Broadcast>;
+            ((NativeBroadcastListView)Element).NotifyItemSelected(broadcasts[e.Position - 1]);
         }
     }
 

@@ -126,8 +126,8 @@ namespace NorreNex.Droid.CustomRenderers
         {
             // The native position is one ahead of the ItemsSource index: position 1 maps to item
             // 0.
-            ObservableCollection<Message> tempMessage = ((NativeChatListView)Element).ItemsSource as ObservableCollection<Message>;
-            Element.SelectedItem = tempMessage[e.Position - 1];
+            ObservableCollection<Message> messages = ((NativeChatListView)Element).ItemsSource as ObservableCollection<Message>;
+            Element.SelectedItem = messages[e.Position - 1];
         }
     }
 }

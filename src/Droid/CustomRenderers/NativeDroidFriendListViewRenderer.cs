@@ -49,8 +49,8 @@ namespace NorreNex.Droid.CustomRenderers
         {
             // The native position is one ahead of the ItemsSource index: position 1 maps to item
             // 0.
-            ObservableCollection<Friend> tempFriend = ((NativeFriendListView)Element).ItemsSource as ObservableCollection<Friend>;
-            ((NativeFriendListView)Element).NotifyItemSelected(tempFriend[e.Position - 1]);
+            ObservableCollection<Friend> friends = ((NativeFriendListView)Element).ItemsSource as ObservableCollection<Friend>;
+            ((NativeFriendListView)Element).NotifyItemSelected(friends[e.Position - 1]);
         }
     }
 

@@ -20,11 +20,11 @@ namespace NorreNex.Pages.Elements
             nameLabel.SetBinding(Label.TextProperty, nameof(Models.FriendSwitch.Name));
             stackLayout.Children.Add(nameLabel);
 
-            Switch lockSwitch = new Switch { HorizontalOptions = LayoutOptions.End };
+            Switch selectedSwitch = new Switch { HorizontalOptions = LayoutOptions.End };
             // IsToggled binds two-way by default, so a tap writes IsSelected and can raise
             // OnToggled.
-            lockSwitch.SetBinding(Switch.IsToggledProperty, nameof(Models.FriendSwitch.IsSelected));
-            stackLayout.Children.Add(lockSwitch);
+            selectedSwitch.SetBinding(Switch.IsToggledProperty, nameof(Models.FriendSwitch.IsSelected));
+            stackLayout.Children.Add(selectedSwitch);
 
             View = stackLayout;
         }

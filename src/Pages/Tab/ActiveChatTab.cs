@@ -38,11 +38,11 @@ namespace NorreNex.Pages.Tab
 				ItemsSource = ViewModel.ActiveFriendsList,
 				ItemTemplate = new DataTemplate(() =>
 				{
-					var fc = new NativeFriendCell();
-					fc.SetBinding(NativeFriendCell.LastMessageProperty, "LastMessage");
-					fc.SetBinding(NativeFriendCell.NameProperty, "Name");
-					fc.SetBinding(NativeFriendCell.OnlineProperty, "Online");
-					return fc;
+					var cell = new NativeFriendCell();
+					cell.SetBinding(NativeFriendCell.LastMessageProperty, "LastMessage");
+					cell.SetBinding(NativeFriendCell.NameProperty, "Name");
+					cell.SetBinding(NativeFriendCell.OnlineProperty, "Online");
+					return cell;
 				})
 			};
 			listView.ItemSelected += (sender, e) =>

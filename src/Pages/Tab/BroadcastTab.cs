@@ -41,9 +41,9 @@ namespace NorreNex.Pages.Tab
 				ItemsSource = ViewModel.BroadcastList,
 				ItemTemplate = new DataTemplate(() =>
 				{
-					var bc = new NativeBroadcastCell();
-					bc.SetBinding(NativeBroadcastCell.NameProperty, "Name");
-					return bc;
+					var cell = new NativeBroadcastCell();
+					cell.SetBinding(NativeBroadcastCell.NameProperty, "Name");
+					return cell;
 				})
 			};
 			listView.ItemSelected += (sender, e) =>

@@ -79,9 +79,9 @@ namespace NorreNex.Pages.ViewModels
                 // above one at 09:30.
                 _activeFriendsListToKeep = _activeFriendsListToKeep.OrderByDescending(x => x.LastMessageDateTime).ToList();
 
-                foreach (Friend first in _activeFriendsListToKeep)
+                foreach (Friend friend in _activeFriendsListToKeep)
                 {
-                    ActiveFriendsList.Add(first);
+                    ActiveFriendsList.Add(friend);
                 }
             }
             catch (Exception ex)

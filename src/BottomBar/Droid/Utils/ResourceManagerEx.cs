@@ -20,13 +20,13 @@ namespace BottomBar.Droid.Utils
         /// Matches a public field by exact name and returns 0 when none matches. A field that isn't
         /// an int makes the cast throw.
         /// </summary>
-        private static int GetId(Type type, string propertyName)
+        private static int GetId(Type type, string fieldName)
         {
-            var property = type.GetFields().Select(p => p).Where(p => p.Name == propertyName).FirstOrDefault();
+            var field = type.GetFields().Where(f => f.Name == fieldName).FirstOrDefault();
 
-            if (property != null)
+            if (field != null)
             {
-                return (int)property.GetValue(type);
+                return (int)field.GetValue(type);
             }
             return 0;
         }        
