@@ -92,12 +92,12 @@ namespace NorreNex.Chat
                 foreach (var part in StringUtils.SplitEvery(messageToSend, MAX_LENGTH)) {
                     // Locally written messages have an empty MessageId, the author name "Io" and
                     // IsMine set to true.
-                    MessagingCenter.Send<InputBox, Message>(this, "messageSent", new Message { Text = part, Time = (long)timeDifference, MessageId = "", AuthorName = "Io", IsMine = true });
+                    MessagingCenter.Send<InputBox, Message>(this, "messageSent", new Message { Text = part, Time = timeDifference, MessageId = "", AuthorName = "Io", IsMine = true });
                     
                 }
                 _txtInput.Text = "";
             } else {
-                MessagingCenter.Send<InputBox, Message>(this, "messageSent", new Message { Text = messageToSend, Time = (long)timeDifference, MessageId = "", AuthorName = "Io", IsMine = true });
+                MessagingCenter.Send<InputBox, Message>(this, "messageSent", new Message { Text = messageToSend, Time = timeDifference, MessageId = "", AuthorName = "Io", IsMine = true });
                 _txtInput.Text = "";
             }
         }

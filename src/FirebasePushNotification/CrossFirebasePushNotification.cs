@@ -33,9 +33,7 @@ namespace NorreNex.FirebasePushNotification
     private static IFirebasePushNotification CreateFirebasePushNotification()
     {
       // Always creates the Android manager, whatever platform calls it.
-      global::NorreNex.Droid.FirebasePushNotification.FirebasePushNotificationManager manager = new global::NorreNex.Droid.FirebasePushNotification.FirebasePushNotificationManager();
-
-	    return manager;
+      return new global::NorreNex.Droid.FirebasePushNotification.FirebasePushNotificationManager();
     }
 
     internal static Exception NotImplementedInReferenceAssembly()

@@ -151,9 +151,8 @@ namespace NorreNex.WebSockets
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                var UTCTime = DateTimeOffset.UtcNow;
                 // Unix seconds, cut to int to match LastMessageDateTime.
-                int now = (int)UTCTime.ToUnixTimeSeconds();
+                int now = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
                 var friend = _friends?.SingleOrDefault(f => f.UserId == userId);
                 // A userId not in Friends is ignored and no active entry is created.

@@ -85,9 +85,8 @@ namespace NorreNex.Droid.CustomRenderers
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             Broadcast item = tableItems[position];
-            View view = convertView;
             // A new row is inflated for every call and convertView is not reused.
-            view = context.LayoutInflater.Inflate(Resource.Layout.BroadcastCell, null);
+            View view = context.LayoutInflater.Inflate(Resource.Layout.BroadcastCell, null);
 
             view.FindViewById<TextView>(Resource.Id.Text).Text = item.Name;
 

@@ -38,10 +38,9 @@ namespace NorreNex.Droid.CustomRenderers
             public override Android.Views.View GetView(int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
             {
                 Message item = tableItems[position];
-                Android.Views.View view = convertView;
                 // The layout depends on IsMine, so own and friend messages use different cell
                 // resources.
-                view = context.LayoutInflater.Inflate(item.IsMine ? Resource.Layout.ChatCellMyMessage : Resource.Layout.ChatCellFriendMessage, null);
+                Android.Views.View view = context.LayoutInflater.Inflate(item.IsMine ? Resource.Layout.ChatCellMyMessage : Resource.Layout.ChatCellFriendMessage, null);
 
                 // A colon is appended to the author name.
                 view.FindViewById<TextView>(Resource.Id.NameText).Text = item.AuthorName + ":";
@@ -76,11 +75,11 @@ namespace NorreNex.Droid.CustomRenderers
                 {
                     case 0:
                     case 1:
-                        return '✔'.ToString();
+                        return "✔";
                     case 2:
-                        return '✔'.ToString() + '✔'.ToString();
+                        return "✔✔";
                     case 3:
-                        return '✔'.ToString() + '✔'.ToString();
+                        return "✔✔";
                     case 4:
                         return "";
                     default:

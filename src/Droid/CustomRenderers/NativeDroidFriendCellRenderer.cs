@@ -17,8 +17,7 @@ namespace NorreNex.Droid.CustomRenderers
         protected override Android.Views.View GetCellCore(Cell item, Android.Views.View convertView, Android.Views.ViewGroup parent, Context context)
         {
             Friend friend = item.BindingContext as Friend;
-            Android.Views.View view = convertView;
-            view = (context as Activity).LayoutInflater.Inflate(Resource.Layout.Friends, null);
+            Android.Views.View view = (context as Activity).LayoutInflater.Inflate(Resource.Layout.Friends, null);
 
             view.FindViewById<TextView>(Resource.Id.Text).Text = friend.Name;
             view.FindViewById<TextView>(Resource.Id.Text1).Text = friend.LastMessage;
@@ -26,7 +25,7 @@ namespace NorreNex.Droid.CustomRenderers
 
             // The icon name joins presence and phone: online with a phone gives "userOnPhone.png",
             // offline without one gives "userOff.png".
-            var title = friend.Online == true ? "userOn" : "userOff";
+            var title = friend.Online ? "userOn" : "userOff";
             if (string.IsNullOrEmpty(friend.Phone))
                 title += ".png";
             else title += "Phone.png";

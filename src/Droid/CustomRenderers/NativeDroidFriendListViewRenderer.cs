@@ -105,8 +105,7 @@ namespace NorreNex.Droid.CustomRenderers
         public override Android.Views.View GetView(int position, Android.Views.View convertView, Android.Views.ViewGroup parent)
         {
             Friend item = tableItems[position];
-            Android.Views.View view = convertView;
-            view = context.LayoutInflater.Inflate(Resource.Layout.Friends, null);
+            Android.Views.View view = context.LayoutInflater.Inflate(Resource.Layout.Friends, null);
 
             view.FindViewById<TextView>(Resource.Id.Text).Text = item.Name;
             view.FindViewById<TextView>(Resource.Id.Text1).Text = item.LastMessage;
@@ -128,7 +127,7 @@ namespace NorreNex.Droid.CustomRenderers
 
             // The icon name joins presence and phone: online with a phone gives "userOnPhone.png",
             // offline without one gives "userOff.png".
-            var title = item.Online == true ? "userOn" : "userOff";
+            var title = item.Online ? "userOn" : "userOff";
             if (string.IsNullOrEmpty(item.Phone))
                 title += ".png";
             else title += "Phone.png";

@@ -42,8 +42,7 @@ namespace NorreNex.Droid.LocalNotifications
             // show anything.
             if((Int32)Android.OS.Build.VERSION.SdkInt >= 26)
             {
-                NotificationImportance importance = NotificationImportance.High;
-                NotificationChannel channel = new NotificationChannel(LOCAL_NOTIFICATION_CHANNEL_ID, $"{GROUP_KEY_NORRENEX}", importance);
+                NotificationChannel channel = new NotificationChannel(LOCAL_NOTIFICATION_CHANNEL_ID, GROUP_KEY_NORRENEX, NotificationImportance.High);
                 channel.EnableVibration(true);
                 channel.LockscreenVisibility = NotificationVisibility.Public;
 
@@ -151,9 +150,7 @@ namespace NorreNex.Droid.LocalNotifications
         public static Intent GetLauncherActivity()
         {
             var packageName = Application.Context.PackageName;
-            var intent = Application.Context.PackageManager.GetLaunchIntentForPackage(packageName);
-
-            return intent;
+            return Application.Context.PackageManager.GetLaunchIntentForPackage(packageName);
         }
 
         /// <summary>
