@@ -33,7 +33,7 @@ namespace NorreNex.Droid
 
             // Notification channels exist from API 26 (Android 8.0) onward; on older versions
             // these settings are left unset.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 FirebasePushNotificationManager.DefaultNotificationChannelId = "DefaultChannel";
                 FirebasePushNotificationManager.DefaultNotificationChannelName = "General";

@@ -1,4 +1,5 @@
 using NorreNex.Pages.ViewModels;
+using NorreNex.utils;
 using Xamarin.Forms;
 
 namespace NorreNex.Pages
@@ -36,7 +37,7 @@ namespace NorreNex.Pages
             
             var activityIndicator = new ActivityIndicator()
             {
-                Color = Color.FromHex("#004E90"),
+                Color = Color.FromHex(Colors.Blu),
                 IsRunning = true,
                 WidthRequest = 40
             };

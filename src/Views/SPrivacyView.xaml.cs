@@ -1,5 +1,6 @@
 using Plugin.CurrentActivity;
 using NorreNex.Interfaces;
+using NorreNex.utils;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -34,7 +35,7 @@ namespace NorreNex.Views
             var okButton = new Button()
             {
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
-                TextColor = Color.FromHex("#004E90"),
+                TextColor = Color.FromHex(Colors.buttonTextColor),
                 BackgroundColor = Color.Transparent,
                 Text = "Ok"
             };
@@ -51,7 +52,7 @@ namespace NorreNex.Views
                 Text = privacyText1,
                 FontAttributes  = FontAttributes.Bold,
                 VerticalTextAlignment = TextAlignment.Center,
-                TextColor = Color.FromHex("#000000"),
+                TextColor = Color.FromHex(Colors.Black),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
@@ -61,7 +62,7 @@ namespace NorreNex.Views
             {
                 Text = privacyText2,
                 VerticalTextAlignment = TextAlignment.Center,
-                TextColor = Color.FromHex("#000000"),
+                TextColor = Color.FromHex(Colors.Black),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
@@ -69,7 +70,7 @@ namespace NorreNex.Views
             {
                 Text = privacyText3,
                 VerticalTextAlignment = TextAlignment.Center,
-                TextColor = Color.FromHex("#000000"),
+                TextColor = Color.FromHex(Colors.Black),
                 FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 

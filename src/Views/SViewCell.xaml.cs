@@ -1,3 +1,4 @@
+using NorreNex.utils;
 using Xamarin.Forms;
 
 namespace NorreNex.Views
@@ -46,7 +47,7 @@ namespace NorreNex.Views
                     new Label()
                     {
                         Text = label,
-                        TextColor = Color.FromHex("#004E90"),
+                        TextColor = Color.FromHex(Colors.Blu),
                     },
                     new Label()
                     {

@@ -118,7 +118,7 @@ namespace NorreNex.Droid.FirebasePushNotification
         /// </summary>
         private static void CreateDefaultNotificationChannel()
         {
-            if (!_createDefaultNotificationChannel || (int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (!_createDefaultNotificationChannel || Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.O)
                 return;
 
             var channel = new NotificationChannel(DefaultNotificationChannelId, DefaultNotificationChannelName, NotificationImportance.High);

@@ -4,6 +4,7 @@ using Android.App;
 using Android.Content;
 using Android.Support.V4.App;
 using NorreNex.FirebasePushNotification;
+using NorreNex.utils;
 using Color = Android.Graphics.Color;
 
 namespace NorreNex.Droid.FirebasePushNotification
@@ -51,7 +52,7 @@ namespace NorreNex.Droid.FirebasePushNotification
                 .SetContentText(GetValue(parameters, "msg"))
                 .SetCategory("msg")
                 .SetAutoCancel(true)
-                .SetColor(Color.ParseColor("#004E90").ToArgb())
+                .SetColor(Color.ParseColor(Colors.Blu).ToArgb())
                 .SetSmallIcon(Resource.Drawable.ic_stat_ic_notification)
                 .SetContentIntent(pendingIntent);
 

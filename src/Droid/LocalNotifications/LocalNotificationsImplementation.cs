@@ -11,6 +11,7 @@ using Android.Support.V4.App;
 using Plugin.CurrentActivity;
 using NorreNex.Droid.LocalNotifications;
 using NorreNex.LocalNotifications;
+using NorreNex.utils;
 using NorreNex.WebSockets;
 using Xamarin.Forms;
 using Application = Android.App.Application;
@@ -40,7 +41,7 @@ namespace NorreNex.Droid.LocalNotifications
 
             // Notification channels exist only from API 26, and posting without one there fails to
             // show anything.
-            if((Int32)Android.OS.Build.VERSION.SdkInt >= 26)
+            if(Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 NotificationChannel channel = new NotificationChannel(LOCAL_NOTIFICATION_CHANNEL_ID, GROUP_KEY_NORRENEX, NotificationImportance.High);
                 channel.EnableVibration(true);
@@ -85,14 +86,14 @@ namespace NorreNex.Droid.LocalNotifications
                 .SetGroup(GROUP_KEY_NORRENEX)
                 .SetGroupSummary(false)
                 .SetAutoCancel(true)
-                .SetColor(Color.ParseColor("#004E90").ToArgb())
+                .SetColor(Color.ParseColor(Colors.Blu).ToArgb())
                 .SetSmallIcon(GetNotificationIcon())
                 .SetContentIntent(pendingIntent);
 
 #pragma warning disable CS0618
             // From API 26 the sound comes from the channel, so it is only set directly on older
             // versions.
-            if ((Int32)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 builder.SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification));
             }
@@ -120,7 +121,7 @@ namespace NorreNex.Droid.LocalNotifications
                 .SetStyle(new NotificationCompat.InboxStyle().SetBigContentTitle(Count.ToString() + " nuovi messaggi").SetSummaryText("Premi per visualizzare"))
                 .SetCategory("msg")
                 .SetGroup(GROUP_KEY_NORRENEX)
-                .SetColor(Color.ParseColor("#004E90").ToArgb())
+                .SetColor(Color.ParseColor(Colors.Blu).ToArgb())
                 .SetGroupSummary(true)
                 .SetAutoCancel(true)
                 .SetContentIntent(groupPendingIntent);
@@ -133,7 +134,7 @@ namespace NorreNex.Droid.LocalNotifications
         /// </summary>
         private Int32 GetNotificationIcon()
         {
-            if ((Int32)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 return Resource.Drawable.ic_stat_ic_notification;
             }

@@ -37,7 +37,7 @@ namespace Android.App
             lock (sync)
             {
                 // From API 26 a notification without an existing channel is dropped, as Android does.
-                if ((int)Build.VERSION.SdkInt >= 26 && (notification.ChannelId == null || !channels.ContainsKey(notification.ChannelId)))
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O && (notification.ChannelId == null || !channels.ContainsKey(notification.ChannelId)))
                 {
                     Console.Error.WriteLine("NotificationService: No Channel found for id=" + id + ", channelId=" + notification.ChannelId);
                     return;
