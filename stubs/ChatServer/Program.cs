@@ -1,5 +1,5 @@
 // Stand-in for the NorreNex chat server: one WebSocket on "/" speaking the JSON protocol of
-// src/WebSockets/webSocketWrapper.cs, with the users of users.json and everything else in memory.
+// src/WebSockets/WebSocketWrapper.cs, with the users of users.json and everything else in memory.
 using System.Net.WebSockets;
 using System.Text;
 using System.Text.Encodings.Web;
