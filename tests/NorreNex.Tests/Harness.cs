@@ -18,8 +18,8 @@ namespace NorreNex.Tests
     /// <summary>The chat server replacement on a free loopback port.</summary>
     sealed class ChatServer : IDisposable
     {
-        readonly Process process;
-        public int Port { get; }
+        Process process;
+        public int Port { get; private set; }
         public string Host => HostOf(Port);
 
         public static int FreePort()
@@ -35,7 +35,15 @@ namespace NorreNex.Tests
 
         public ChatServer(int port = 0)
         {
-            Port = port == 0 ? FreePort() : port;
+            // A free port can be taken by another connection before the server binds it; the
+            // server then exits at once, and it starts again on another free port.
+            while (!Start(port == 0 ? FreePort() : port, port == 0))
+                process.Dispose();
+        }
+
+        bool Start(int port, bool anotherPort)
+        {
+            Port = port;
             process = Process.Start(new ProcessStartInfo("dotnet", $"\"{Built.Dll("ChatServer", "NorreNex.ChatServer")}\" --urls http://127.0.0.1:{Port}")
             { RedirectStandardOutput = true, RedirectStandardError = true });
             process.OutputDataReceived += (s, e) => { };
@@ -44,8 +52,9 @@ namespace NorreNex.Tests
             var until = DateTime.Now.AddSeconds(30);
             while (true)
             {
-                try { using var client = new TcpClient("127.0.0.1", Port); return; }
+                try { using var client = new TcpClient("127.0.0.1", Port); return true; }
                 catch (SocketException) when (DateTime.Now < until && !process.HasExited) { Thread.Sleep(100); }
+                catch (SocketException) when (anotherPort && process.HasExited) { return false; }
             }
         }
 
