@@ -7,20 +7,20 @@ namespace NorreNex.Tests
         [Fact]
         public void StartsOnLoginThenOnMenuAndRetriesAfterConnectionError()
         {
-            var port = ChatServer.FreePort();
             var home = Directory.CreateTempSubdirectory("norrenex-").FullName;
             try
             {
-                using (var server = new ChatServer(port))
+                using (var server = new ChatServer())
                 using (var phone = new Phone(server.Host, home))
                     phone.Login("mario", "mario123");
 
                 // Stored credentials: straight to the main menu.
-                using (var server = new ChatServer(port))
+                using (var server = new ChatServer())
                 using (var phone = new Phone(server.Host, home))
                     phone.WaitFor("scheda \"Contatti\"");
 
                 // Server unreachable: the connection error page, whose Riprova starts again.
+                var port = ChatServer.FreePort();
                 using (var phone = new Phone(ChatServer.HostOf(port), home))
                 {
                     phone.WaitFor("titolo \"Connessione assente\"");
