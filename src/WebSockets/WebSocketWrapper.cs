@@ -15,7 +15,7 @@ namespace NorreNex.WebSockets
         private static WebSocketWrapper webSocketWrapper;
         private IWebSocketConnection connection;
 
-        private bool Failed, Echo;
+        private bool Failed, Echo, Opened;
         private static readonly string WEBSOCKET_HOST = Environment.GetEnvironmentVariable("NORRENEX_WEBSOCKET_HOST") ?? "ws://chat.example:657";
         private string authid;
         private string appid;
@@ -68,7 +68,7 @@ namespace NorreNex.WebSockets
             connection.OnOpened += Connection_OnOpened;
             connection.OnClosed += Connection_OnClose;
 
-            Echo = Failed = false;
+            Echo = Failed = Opened = false;
         }
 
         /// <summary>
@@ -83,10 +83,10 @@ namespace NorreNex.WebSockets
 
             //Wait until it connects, fails or times out. Send a message on connect
             Timeout();
-            while (!connection.IsOpen && !Failed)
+            while (!Opened && !Failed)
                 await Task.Delay(10);
 
-            if (!connection.IsOpen)
+            if (!Opened)
             {
                 connection.Close();
                 MessagingCenter.Send<WebSocketWrapper>(this, "ConnectionFailed");
@@ -106,6 +106,7 @@ namespace NorreNex.WebSockets
         //La connessione con l'host si è aperta
         private void Connection_OnOpened()
         {
+            Opened = true;
             connection.Send(
                 SerializeObject(new
                 {
@@ -532,17 +533,17 @@ namespace NorreNex.WebSockets
         public async void OpenFromRoot()
         {
 
-            Echo = Failed = false;
+            Echo = Failed = Opened = false;
             Connecting = true;
             // Open the connection
             connection.Open(WEBSOCKET_HOST);
 
             //Wait until it connects, fails or times out
             Timeout();
-            while (!connection.IsOpen && !Failed)
+            while (!Opened && !Failed)
                 await Task.Delay(10);
 
-            if (!connection.IsOpen)
+            if (!Opened)
             {
                 connection.Close();
                 MessagingCenter.Send<WebSocketWrapper>(this, "NotAbleToReconnect");

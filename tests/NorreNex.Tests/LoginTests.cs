@@ -14,11 +14,17 @@ namespace NorreNex.Tests
                 using (var phone = new Phone(server.Host, home))
                 {
                     phone.WaitFor("pulsante \"Accedi\"");
-                    phone.Type("campo \"Login\"", "mario");
-                    phone.Type("campo \"Password\"", "sbagliata");
-                    phone.Tap("pulsante \"Accedi\"");
-                    phone.WaitFor("dialogo \"Login non riuscito\"");
-                    phone.Tap("pulsante \"Ok\"");
+                    for (int i = 0; i < 2; i++)
+                    {
+                        phone.Type("campo \"Login\"", "mario");
+                        phone.Type("campo \"Password\"", "sbagliata");
+                        phone.Tap("pulsante \"Accedi\"");
+                        phone.WaitFor("dialogo \"Login non riuscito\"");
+                        phone.Tap("pulsante \"Ok\"");
+                    }
+                    // The server did answer: no alert once the connection's 20 s timeout has passed.
+                    Thread.Sleep(21000);
+                    Assert.DoesNotContain("Connessione al servizio non disponibile", phone.Screen);
 
                     phone.Login("mario", "mario123");
                     phone.Tap("scheda \"Contatti\"");
